@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class GameManager : MonoBehaviour, PipeBuilder.IPipeListener, WaterEffect.IWaterListener {
+public class GameManager : MonoBehaviour, PipeMaker.IPipeListener, WaterEffect.IWaterListener {
     public enum GameState
     {
         READY = 0,
@@ -27,7 +27,7 @@ public class GameManager : MonoBehaviour, PipeBuilder.IPipeListener, WaterEffect
 	// Use this for initialization
 	void Start () 
     {
-        Pipe.GetComponent<PipeBuilder>().SetPipeListener(this);
+        Pipe.GetComponent<PipeMaker>().SetPipeListener(this);
         GameObject.FindGameObjectWithTag("Water").GetComponent<WaterEffect>().AddListener(this);
 	}
 	
@@ -67,7 +67,7 @@ public class GameManager : MonoBehaviour, PipeBuilder.IPipeListener, WaterEffect
         Application.LoadLevel(Application.loadedLevel);
     }
 
-    public void PipeStateChange(PipeBuilder.PipeState state)
+    public void PipeStateChange(PipeMaker.PipeState state)
     {
     }
 
@@ -76,7 +76,7 @@ public class GameManager : MonoBehaviour, PipeBuilder.IPipeListener, WaterEffect
         Debug.Log("walking done");
         GameObject doneLevel = GameObject.FindGameObjectWithTag("DoneLevel");
         Destroy(doneLevel);
-        Pipe.GetComponent<PipeBuilder>().Reset();
+        Pipe.GetComponent<PipeMaker>().Reset();
         // The pipe is placed 1 unit to the right of where the player stopped, at a fixed height of
         // 0.2.
         Vector3 pipePos = Player.transform.position;

@@ -36,10 +36,10 @@ public class WaterEffect : MonoBehaviour {
             Pipe = GameObject.FindGameObjectWithTag("Pipe");
         if (Pipe == null)
             return;
-        PipeBuilder pb = Pipe.GetComponent<PipeBuilder>();
+        PipeMaker pb = Pipe.GetComponent<PipeMaker>();
         // Water checks run only once the pipe reports DRILLED; a tiny overlap circle at the pipe
         // tip tests whether it touches the water layer.
-        if (pb.GetState() == PipeBuilder.PipeState.DRILLED)
+        if (pb.GetState() == PipeMaker.PipeState.DRILLED)
         {
             Vector2 pos = new Vector2(Pipe.transform.position.x, Pipe.transform.position.y);
             bool water = (Physics2D.OverlapCircle(pos, 0.01f, WaterLayer) != null);
@@ -70,7 +70,7 @@ public class WaterEffect : MonoBehaviour {
                 if (!pb.ParticlePlaying())
                 {
                     pb.SetPumping(false);
-                    pb.SetState(PipeBuilder.PipeState.NOTHING);
+                    pb.SetState(PipeMaker.PipeState.NOTHING);
                     ChangeState(WaterState.DONE);
                     if (listener != null)
                         listener.PumpingDone();
