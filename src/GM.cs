@@ -203,7 +203,8 @@ public class GM : MonoBehaviour, Player.IPlayerListener, PipeMaker.IPipeListener
 
 	public void PlayerStateChange(Player.PlayerState state)
 	{
-		if (state == Player.PlayerState.WALKING)
+		// Player tells its listener only when a walk ends, with IDLE: the next pipe is made on arrival.
+		if (state == Player.PlayerState.IDLE)
 		{
 			//instantiate another pipe
 			pipe.GetComponent<PipeMaker>().enabled = false;

@@ -64,11 +64,13 @@ namespace UnityEngine
         }
 
         internal static AsyncOperation Load(int index, float progress) => loading = new AsyncOperation { scene = index, progress = progress };
-        internal static int SceneIndex(string name) => scenes.FindIndex(s => s.name == name);
+        public static int SceneIndex(string name) => scenes.FindIndex(s => s.name == name);
 
+        /// <summary>One frame; a scene whose load was done for a whole frame replaces the old one first.</summary>
         public static void Frame()
         {
             Input.Next();
+            if (loading != null && loading.replace) LoadScene(loading.scene);
             var live = objects.Where(g => !g.prefab && g.activeInHierarchy).SelectMany(g => g.components).ToList();
             var behaviours = live.OfType<MonoBehaviour>().ToList();
             foreach (var b in behaviours.Where(b => Runs(b) && !b.started))
@@ -88,8 +90,8 @@ namespace UnityEngine
             destroys.Clear();
             Time.time += Time.deltaTime;
             if (loading == null) return;
-            if (loading.isDone) LoadScene(loading.scene);
-            else loading.progress = Math.Min(1, loading.progress + 0.25f);
+            loading.replace = loading.isDone;
+            loading.progress = Math.Min(1, loading.progress + 0.25f);
         }
 
         static bool Runs(Behaviour b) => !b.destroyed && b.enabled && b.awoken && b.gameObject.activeInHierarchy;
@@ -182,6 +184,7 @@ namespace UnityEngine
     {
         public float progress;
         internal int scene;
+        internal bool replace;
         public bool isDone => progress >= 1;
     }
 
