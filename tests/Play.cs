@@ -44,7 +44,7 @@ public abstract class Play
     }
 
     protected static GameObject Tagged(string tag) => GameObject.FindGameObjectWithTag(tag);
-    protected static GameObject Named(string name) => Host.objects.First(g => g.name == name);
+    protected static GameObject Named(string name) => Host.objects.First(g => g.name == name && !g.prefab);
     protected static Player Character => Tagged("Player").GetComponent<Player>();
     protected static PipeMaker Pipe => Tagged("Pipe").GetComponent<PipeMaker>();
     protected static int Drops => int.Parse(GameObject.FindGameObjectsWithTag("DropBoard").Last().GetComponentInChildren<TextMesh>().text);
