@@ -12,7 +12,7 @@ namespace UnityEngine
     }
 
     /// <summary>A clip: how long it runs, the messages sent when it ends, the objects it turns active.</summary>
-    public class Clip
+    internal class Clip
     {
         public float length;
         public string[] events;
@@ -22,7 +22,7 @@ namespace UnityEngine
     /// <summary>Plays one clip at a time; a clip already playing is not rewound.</summary>
     public abstract class ClipPlayer : Behaviour, ITick
     {
-        public Dictionary<string, Clip> clips = new Dictionary<string, Clip>();
+        Dictionary<string, Clip> clips = new Dictionary<string, Clip>();
         string playing;
         float time;
 

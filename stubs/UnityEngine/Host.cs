@@ -29,14 +29,19 @@ namespace UnityEngine
         /// <summary>Forgets every scene, object and the clock, as a fresh start of the program.</summary>
         public static void Reset()
         {
-            foreach (var g in objects.ToList()) Kill(g);
+            Clear();
             scenes.Clear();
-            coroutines.Clear();
-            destroys.Clear();
             clips.Clear();
-            loading = null;
             quit = mouseHeld = Input.mouse = false;
             Time.time = 0;
+        }
+
+        static void Clear()
+        {
+            foreach (var g in objects.ToList()) Kill(g);
+            coroutines.Clear();
+            destroys.Clear();
+            loading = null;
         }
 
         public static void AddScene(string name, Action build) => scenes.Add((name, build));
@@ -52,10 +57,7 @@ namespace UnityEngine
         /// <summary>Destroys every object, builds the scene, then sends Awake as a scene load does.</summary>
         public static void LoadScene(int index)
         {
-            foreach (var g in objects.ToList()) Kill(g);
-            coroutines.Clear();
-            destroys.Clear();
-            loading = null;
+            Clear();
             level = index;
             building = true;
             scenes[index].build();
