@@ -109,9 +109,10 @@ public static class Scenes
         foreach (var name in new[] { "show_about", "hide_about", "show_leader", "hide_leader", "show_rate", "hide_rate", "show_share", "hide_share" })
             Clip(name, null);
 
-        var option = Make("OptionPanel", null, "OptionPanel", typeof(RectTransform), typeof(Animation));
+        var option = Make("OptionPanel", null, "OptionPanel", typeof(RectTransform), typeof(Animation), typeof(OptionTurn));
         option.transform.eulerAngles = new Vector3(0, 0, 180);
-        option.GetComponent<Animation>().AddClip("show_option", 0.25f, new string[0]);
+        option.GetComponent<Animation>().AddClip("show_option", 0.25f, new[] { "Shown" });
+        option.GetComponent<Animation>().AddClip("hide_option", 0.25f, new[] { "Hidden" });
 
         var clouds = Make("Clouds", null, "Untagged", typeof(CloudManager)).GetComponent<CloudManager>();
         clouds.Top = 4;
@@ -202,4 +203,11 @@ public static class Scenes
         particle.loop = false;
         return particle;
     }
+}
+
+/// <summary>What the option panel's clips do to it: showing turns it upright, hiding back to 180.</summary>
+public class OptionTurn : MonoBehaviour
+{
+    void Shown() => transform.eulerAngles = new Vector3(0, 0, 0);
+    void Hidden() => transform.eulerAngles = new Vector3(0, 0, 180);
 }

@@ -60,14 +60,14 @@ public class MenuControl : MonoBehaviour {
         if (cmd.ToLower().Equals ("option"))
 		{
 			GameObject op = GameObject.FindGameObjectWithTag("OptionPanel");
-			// The option panel only opens while it is rotated to 180 degrees; Approximately allows
-			// for float error in the angle.
+			// The option panel opens while it is rotated to 180 degrees and closes otherwise;
+			// Approximately allows for float error in the angle.
 			if(Mathf.Approximately(op.GetComponent<RectTransform>().eulerAngles.z, 180))
 			{
 				op.GetComponent<Animation>().Play("show_option");
 				
 			}
-			if(cmd.ToLower().Equals("replay"))
+			else
 			{
 				op.GetComponent<Animation>().Play("hide_option");
 			}

@@ -143,7 +143,7 @@ public class MenuTests : Play
     }
 
     [Fact]
-    public void PanelsSetTheMenuStateAndTheOptionOpensOnlyTurned()
+    public void PanelsSetTheMenuStateAndTheOptionOpensAndCloses()
     {
         Start("game");
         Assert.Contains("show_about", Do("button about"));
@@ -154,8 +154,9 @@ public class MenuTests : Play
         Assert.Contains("hide_leader", Do("button hideleader"));
         Assert.Contains("show_option", Do("button option"));
         Do("wait 0.3");
-        Tagged("OptionPanel").transform.eulerAngles = new Vector3(0, 0, 0);
-        Assert.DoesNotContain("show_option", Do("button option"));
+        Assert.Contains("hide_option", Do("button option"));
+        Do("wait 0.3");
+        Assert.Contains("show_option", Do("button option"));
     }
 
     [Fact]
