@@ -332,8 +332,8 @@ public class GM : MonoBehaviour, Player.IPlayerListener, PipeMaker.IPipeListener
 	{
 		// Only a falling drop count fills the tank, and only in GAME. For example, going from 10
 		// to 7 adds 3, while increases add nothing.
-		int umm = lastDropCount - drop;
-		if (umm > 0 && gameState == GameState.GAME) DB.AddCurrentTankLevel(umm);
+		int drank = lastDropCount - drop;
+		if (drank > 0 && gameState == GameState.GAME) DB.AddCurrentTankLevel(drank);
 
 		lastDropCount = drop;
 		DropText.GetComponent<TextMesh>().text = drop.ToString();

@@ -52,8 +52,8 @@ public class Water : MonoBehaviour {
 			//pipe bottom
 			Vector2 Pos = new Vector2 (Pipe.transform.position.x, Pipe.transform.position.y);
 
-			bool job = Physics2D.OverlapCircle (Pos, 0.01f, WaterLayer);
-			if (job) {
+			bool inWater = Physics2D.OverlapCircle (Pos, 0.01f, WaterLayer);
+			if (inWater) {
 
 				SetWaterState (WaterState.INWATER);
 
@@ -100,7 +100,7 @@ public class Water : MonoBehaviour {
 				pipe.SetPumping (false);
 			}
 
-			if (job == false) {
+			if (inWater == false) {
 				// WaterPumped waits until the pipe's particles stop; setting DONE keeps it from
 				// firing twice.
 				if (waterState == WaterState.INWATER && !pipe.ParticlePlaying ()) {
