@@ -36,10 +36,10 @@ public class WaterEffect : MonoBehaviour {
             Pipe = GameObject.FindGameObjectWithTag("Pipe");
         if (Pipe == null)
             return;
-        PipeMaker pb = Pipe.GetComponent<PipeMaker>();
+        PipeMaker pipe = Pipe.GetComponent<PipeMaker>();
         // Water checks run only once the pipe reports DRILLED; a tiny overlap circle at the pipe
         // tip tests whether it touches the water layer.
-        if (pb.GetState() == PipeMaker.PipeState.DRILLED)
+        if (pipe.GetState() == PipeMaker.PipeState.DRILLED)
         {
             Vector2 pos = new Vector2(Pipe.transform.position.x, Pipe.transform.position.y);
             bool water = (Physics2D.OverlapCircle(pos, 0.01f, WaterLayer) != null);
@@ -47,30 +47,30 @@ public class WaterEffect : MonoBehaviour {
             {
                 ChangeState(WaterState.INWATER);
 
-                float var = transform.GetChild(0).position.y;
-                Vector3 videpos = Pipe.transform.position;
-                videpos.y -= 0.05f;
+                float areaY = transform.GetChild(0).position.y;
+                Vector3 newPos = Pipe.transform.position;
+                newPos.y -= 0.05f;
                 // The child eases toward 0.05 below the pipe tip each step. If it drops 0.149 and
                 // DigHeight is 1.49, _Height falls by 0.1.
-                transform.GetChild(0).position = Vector3.Lerp(transform.GetChild(0).position, videpos, 0.8f * Time.deltaTime);
+                transform.GetChild(0).position = Vector3.Lerp(transform.GetChild(0).position, newPos, 0.8f * Time.deltaTime);
 
-                float var2 = transform.GetChild(0).position.y;
-                var = var - var2;
-                Debug.Log("var = " + var);
+                float newAreaY = transform.GetChild(0).position.y;
+                areaY = areaY - newAreaY;
+                Debug.Log("var = " + areaY);
 
-                var = var / DigHeight;
-                Debug.Log("var per = " + var);
-                GetComponent<SpriteRenderer>().material.SetFloat("_Height", GetComponent<SpriteRenderer>().material.GetFloat("_Height") - var);
-                pb.SetPumping(true);
+                areaY = areaY / DigHeight;
+                Debug.Log("var per = " + areaY);
+                GetComponent<SpriteRenderer>().material.SetFloat("_Height", GetComponent<SpriteRenderer>().material.GetFloat("_Height") - areaY);
+                pipe.SetPumping(true);
             }
             // After contact is lost, the level counts as done only once the pipe particles have
             // stopped, so the stream finishes before the walk.
             if (!water && waterState == WaterState.INWATER)
             {
-                if (!pb.ParticlePlaying())
+                if (!pipe.ParticlePlaying())
                 {
-                    pb.SetPumping(false);
-                    pb.SetState(PipeMaker.PipeState.NOTHING);
+                    pipe.SetPumping(false);
+                    pipe.SetState(PipeMaker.PipeState.NOTHING);
                     ChangeState(WaterState.DONE);
                     if (listener != null)
                         listener.PumpingDone();
