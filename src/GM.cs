@@ -473,8 +473,7 @@ public class GM : MonoBehaviour, Player.IPlayerListener, PipeMaker.IPipeListener
 					Debug.Log("unlocked chars = " + a);
 				}
 
-				GameObject ret = Players[chars[Random.Range(0, chars.Length)]];
-				return ret;
+				return Players[chars[Random.Range(0, chars.Length)]];
 			}
 		}
 		else

@@ -301,7 +301,7 @@ public class MenuControl : MonoBehaviour {
 			l = (int)locked[l];
 			DB.Unlock(l);
 			GiftText.GetComponent<UnityEngine.UI.Text>().text = "char = " + shopItems[l];
-			GameObject g = (GameObject)Instantiate(Players[l]);
+			GameObject g = Instantiate(Players[l]);
 			
 			g.transform.SetParent(GiftImage.transform);
 			g.transform.localScale = new Vector3(100, 100, 100);
